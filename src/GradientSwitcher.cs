@@ -1,0 +1,75 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+using Prime31.ZestKit;
+
+/// <summary>
+/// Sets the two gradient colours on a 3D renderer, a UI image, or both.
+/// </summary>
+public class GradientSwitcher : MonoBehaviour
+{
+    private const string COLOR_FIRST = "_Color";
+    private const string COLOR_SECOND = "_Color2";
+
+    [SerializeField]
+    private Renderer gradientMaterialRenderer;
+
+    [SerializeField]
+    private Image gradientMaterialImage;
+
+    private Color defaultColorFirst;
+    private Color defaultColorSecond;
+
+    private Material gradientMaterial;
+    private Material gradientCanvasMaterial;
+    private Material gradientCanvasMaterialUnique;
+
+    public void Awake()
+    {
+        if (gradientMaterialRenderer != null)
+        {
+            // Renderer.material returns this renderer's own instance, so tweening it leaves the
+            // shared asset untouched.
+            gradientMaterial = gradientMaterialRenderer.material;
+        }
+
+        if (gradientMaterialImage != null)
+        {
+            gradientCanvasMaterial = gradientMaterialImage.material;
+        }
+    }
+
+    /// <summary>
+    /// This only stores the colours for SwitchDefault. Nothing on screen changes here.
+    /// </summary>
+    public void Default(Color colorFirst, Color colorSecond)
+    {
+        defaultColorFirst = colorFirst;
+        defaultColorSecond = colorSecond;
+    }
+
+    public void SwitchDefault(float transitionTime)
+    {
+        Switch(defaultColorFirst, defaultColorSecond, transitionTime);
+    }
+
+    public void Switch(Color colorFirst, Color colorSecond, float transitionTime)
+    {
+        if (gradientMaterial != null)
+        {
+            gradientMaterial.ZKcolorTo(colorFirst, transitionTime, COLOR_FIRST).start();
+            gradientMaterial.ZKcolorTo(colorSecond, transitionTime, COLOR_SECOND).start();
+        }
+        
+        // Only the first call affects the image. It gets its own material built from the same
+        // shader, with both colours set at once and no tween.
+        if (gradientCanvasMaterial != null && gradientCanvasMaterialUnique == null)
+        {
+            gradientCanvasMaterialUnique = new Material(gradientCanvasMaterial.shader);
+            gradientCanvasMaterialUnique.SetColor(COLOR_FIRST, colorFirst);
+            gradientCanvasMaterialUnique.SetColor(COLOR_SECOND, colorSecond);
+
+            gradientMaterialImage.material = gradientCanvasMaterialUnique;
+        }
+    }
+}

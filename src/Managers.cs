@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Managers : MonoBehaviour
+{
+    public void Awake()
+    {
+        DontDestroyOnLoad(this.gameObject);
+    }
+}
