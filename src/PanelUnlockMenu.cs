@@ -1,7 +1,7 @@
 using TMPro;
 using UnityEngine;
 using Prime31.ZestKit;
-using States;
+using static States;
 
 /// <summary>
 /// Slides up from below and shows either the unlock buttons or the world pack buttons, depending on

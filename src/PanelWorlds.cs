@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using States;
+using static States;
 using Prime31.ZestKit;
 
 public class PanelWorlds : MonoBehaviour
