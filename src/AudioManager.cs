@@ -49,6 +49,8 @@ public class AudioManager : MonoBehaviour
         Signals.OnTilePieceInterlocked += OnTilePieceInterlocked;
         Signals.OnTilePieceLockedParticleEmission += OnTilePieceLockedParticleEmission;
 
+        Signals.OnLevelComplete += OnLevelComplete;
+
         Signals.OnWorldComplete += OnWorldComplete;
 
     }
