@@ -27,7 +27,7 @@ public class JobTests
         Play.Start();
         Play.Drag(Play.Reachable(), Play.Place(Play.Reachable()));
         Assert.All(Play.Tiles, t => Assert.True(Play.IsLocked(t)));
-        Assert.All(Play.Tiles, t => Assert.Equal((Vector2)Play.Place(t), (Vector2)t.transform.position));
+        Assert.All(Play.Tiles, t => Play.Near(Play.Place(t), (Vector2)t.transform.position));
         Assert.Equal(2f / 22, DataManager.Instance.CurrentWorld.percentComplete, 4);
         Assert.Contains("Sound: sfxTilesPieceLower", Play.Log);
         Assert.Contains("Particles: emit 2", Play.Log);

@@ -17,8 +17,16 @@ public static class Play
     /// <summary>A fresh game in a fresh data folder, run until the first level has slid in.</summary>
     public static void Start(int seed = 1)
     {
-        DataPath = Directory.CreateTempSubdirectory("game-test").FullName;
+        NewData();
         Restart(seed);
+    }
+
+    /// <summary>Unloads the game and points the data folder at a new, empty one.</summary>
+    public static void NewData()
+    {
+        Engine.Reset();
+        DataPath = Directory.CreateTempSubdirectory("game-test").FullName;
+        Environment.SetEnvironmentVariable(Application.DataPathVariable, DataPath);
     }
 
     /// <summary>Starts the game again on the same data folder, as the next launch of the app.</summary>
@@ -34,7 +42,6 @@ public static class Play
         {
             typeof(IAPManager).GetField(name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         }
-        Environment.SetEnvironmentVariable(Application.DataPathVariable, DataPath);
         UnityEngine.Random.InitState(seed);
         Output = new StringWriter();
         Console.SetOut(Output);
@@ -85,6 +92,8 @@ public static class Play
 
     public static T Find<T>(string name) where T : Component =>
         Engine.LiveObjects().Where(go => go.name.Replace("(Clone)", "") == name).Select(go => go.GetComponent<T>()).FirstOrDefault(c => c != null);
+
+    public static void Near(Vector3 expected, Vector3 actual) => Assert.True(expected == actual, $"expected {expected}, got {actual}");
 
     public static string Text(string name) => Find<TMPro.TMP_Text>(name)?.text;
 }

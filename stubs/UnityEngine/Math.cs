@@ -30,6 +30,9 @@ namespace UnityEngine
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
         public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
         public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) => a + (b - a) * t;
+        // Approximate, as Unity's is.
+        public static bool operator ==(Vector3 a, Vector3 b) { var d = a - b; return d.x * d.x + d.y * d.y + d.z * d.z < 1e-10f; }
+        public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
         public override string ToString() => $"({x:0.##}, {y:0.##}, {z:0.##})";
     }
 
