@@ -8,7 +8,7 @@ using UnityEngine.UI;
 
 namespace Prime31.ZestKit
 {
-    public enum EaseType { Linear, QuintIn, QuintOut, QuartIn, QuartOut, CubicIn, CubicOut, CircIn, CircInOut, BackOut }
+    public enum EaseType { QuintIn, QuintOut, QuartIn, QuartOut, CubicIn, CubicOut, CircIn, CircInOut, BackOut }
 
     public interface ITweenable
     {
@@ -43,7 +43,7 @@ namespace Prime31.ZestKit
             tasks.Clear();
         }
 
-        internal static float ease(EaseType type, float t)
+        internal static float ease(EaseType? type, float t)
         {
             switch (type)
             {
@@ -59,7 +59,7 @@ namespace Prime31.ZestKit
                 case EaseType.BackOut:
                     const float c1 = 1.70158f;
                     return 1 + (c1 + 1) * (float)Math.Pow(t - 1, 3) + c1 * (float)Math.Pow(t - 1, 2);
-                default: return t;
+                default: return t; // no ease type set: linear
             }
         }
     }
@@ -76,7 +76,7 @@ namespace Prime31.ZestKit
         float delay;
         float elapsed;
         bool running;
-        EaseType easeType;
+        EaseType? easeType;
         Action<TSelf> completionHandler;
 
         public object context { get; private set; }
