@@ -51,7 +51,7 @@ public static class Host
         Engine.Step();
     }
 
-    static string BaseName(GameObject go) => go.name.Replace("(Clone)", "");
+    public static string BaseName(GameObject go) => go.name.Replace("(Clone)", "");
 
     static bool IsClickable(GameObject go) => go.GetComponent<IPointerClickHandler>() != null;
 

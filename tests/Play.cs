@@ -91,7 +91,7 @@ public static class Play
     }
 
     public static T Find<T>(string name) where T : Component =>
-        Engine.LiveObjects().Where(go => go.name.Replace("(Clone)", "") == name).Select(go => go.GetComponent<T>()).FirstOrDefault(c => c != null);
+        Engine.LiveObjects().Where(go => Host.BaseName(go) == name).Select(go => go.GetComponent<T>()).FirstOrDefault(c => c != null);
 
     public static void Near(Vector3 expected, Vector3 actual) => Assert.True(expected == actual, $"expected {expected}, got {actual}");
 
