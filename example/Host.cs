@@ -25,7 +25,7 @@ public static class Host
                 Drag(new Vector2(Number(1), Number(2)), new Vector2(Number(3), Number(4)));
                 break;
             case "click":
-                bool numbered = words.Length > 2 && int.TryParse(words[^1], out _);
+                bool numbered = words.Length > 2 && int.TryParse(words[^1], out _) && !Clickable(string.Join(" ", words[1..])).Any();
                 int n = numbered ? int.Parse(words[^1]) : 1;
                 var name = string.Join(" ", words[1..(numbered ? words.Length - 1 : words.Length)]);
                 Console.WriteLine(Click(name, n) ? "clicked " + name : "no active " + name + " " + n);
@@ -55,10 +55,12 @@ public static class Host
 
     static bool IsClickable(GameObject go) => go.GetComponent<IPointerClickHandler>() != null;
 
+    static IEnumerable<GameObject> Clickable(string name) => Engine.LiveObjects().Where(go => IsClickable(go) && BaseName(go) == name);
+
     /// <summary>Clicks the Nth active object of that name; an inactive or missing one is not clicked.</summary>
     public static bool Click(string name, int n = 1)
     {
-        var target = Engine.LiveObjects().Where(go => IsClickable(go) && BaseName(go) == name).Skip(n - 1).FirstOrDefault();
+        var target = Clickable(name).Skip(n - 1).FirstOrDefault();
         if (target == null) { return false; }
         Engine.Click(target);
         Engine.Step();
@@ -66,8 +68,8 @@ public static class Host
     }
 
     static IEnumerable<string> Texts(GameObject go) =>
-        go.GetComponent<TMP_Text>()?.text is string t && t != "" ? new[] { t } :
-        go.GetComponent<UnityEngine.UI.Text>()?.text is string u && u != "" ? new[] { u } : new string[0];
+        go.GetComponent<TMP_Text>() is { color.a: > 0, text: { Length: > 0 } t } ? new[] { t } :
+        go.GetComponent<UnityEngine.UI.Text>() is { color.a: > 0, text: { Length: > 0 } u } ? new[] { u } : new string[0];
 
     public static string Show()
     {
