@@ -71,7 +71,7 @@ public class JobTests
         Play.Start();
         Play.Pause();
         Assert.Equal(States.GameState.Paused, States.State);
-        Assert.True(Play.Find<UnityEngine.UI.ScrollRect>("PanelWorlds").vertical);
+        var scroll = Play.Find<UnityEngine.UI.ScrollRect>("PanelWorlds");
         var tile = Play.Reachable();
         Play.Drag(tile, Play.Place(tile));
         Assert.False(Play.IsLocked(tile));
@@ -81,9 +81,12 @@ public class JobTests
         Assert.Equal(States.GameState.Playing, States.State);
         Assert.Equal(0, DataManager.Instance.CurrentWorldIndex);
         Assert.Null(Play.Find<PanelWorlds>("PanelWorlds"));
+        Assert.False(scroll.vertical);
         tile = Play.Reachable();
         Play.Drag(tile, Play.Place(tile));
         Assert.True(Play.IsLocked(tile));
+        Play.Pause();
+        Assert.True(scroll.vertical);
     }
 
     [Fact]
@@ -150,7 +153,8 @@ public class JobTests
         Host.Click("ButtonUnlock");
         Host.Click("Option 1");
         Engine.Wait(2.5f);
-        Assert.Contains("OnPurchaseFailed: FAIL. Product: 'com.alrirel.crossyword.unlockoption1'", Play.Log);
+        Assert.Contains("OnPurchaseFailed: FAIL.", Play.Log);
+        Assert.Contains("PaymentDeclined", Play.Log);
         Assert.False(File.Exists(Path.Combine(Play.DataPath, "Status.gd")));
         Assert.Contains("[Option 1 1]", Host.Show());
         UnityEngine.Purchasing.UnityPurchasing.ApproveNextPurchase();
