@@ -106,12 +106,12 @@ public class AudioManager : MonoBehaviour
 
     private void OnTilePieceRaised()
     {
-        SoundKit.instance.playSound(sfxTilesPieceLower);
+        SoundKit.instance.playSound(sfxTilesPieceRaise);
     }
 
     private void OnTilePieceLowered()
     {
-        SoundKit.instance.playSound(sfxTilesPieceRaise);
+        SoundKit.instance.playSound(sfxTilesPieceLower);
     }
 
     private void OnTilePieceInterlocked()

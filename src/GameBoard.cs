@@ -371,11 +371,11 @@ public class GameBoard : MonoBehaviour
 
 		// Note the tiles that we want to pan.
 		var shouldUpdateTilePieceMatches = false;
-		if (tileColliderHit.collider != null)
+		if (tileColliderHit.collider != null && panWrapper.transform.childCount == 0)
 		{
 			preparePanning(tileColliderHit.collider.gameObject);
-			// A drag starts only when panWrapper is empty, so a second touch cannot add another
-			// group mid-drag.
+			// A drag starts only when panWrapper is empty, so a second touch can neither replace
+			// nor add a group mid-drag.
 			if (gameTilesMatch != null && gameTilesMatch.Count > 0 && panWrapper.transform.childCount == 0)
 			{
 				foreach (Tile tile in gameTilesMatch)
@@ -439,7 +439,7 @@ public class GameBoard : MonoBehaviour
 						else if (stateMain == TileData.TileState.ColliderLocked && stateCollider == TileData.TileState.ColliderLocked)
 						{
 						}
-						else if(stateMain == TileData.TileState.Interlocked && stateCollider == TileData.TileState.Interlocked)
+						else if(stateMain == TileData.TileState.ColliderInterlocked && stateCollider == TileData.TileState.ColliderInterlocked)
 						{
 						}
 						else if (stateMain == TileData.TileState.ColliderLocked || stateCollider == TileData.TileState.ColliderLocked)

@@ -25,11 +25,21 @@ public class JobTests
     public void DraggedPieceLocksOntoItsPlace()
     {
         Play.Start();
+        var held = Play.Reachable();
+        Engine.SetPointer(Play.Screen(held.transform.position), true);
+        Engine.Step(12);
+        Host.Click("ButtonTogglePause");
+        Engine.SetPointer(Play.Screen(held.transform.position), false);
+        Play.Pause();
+        var locked = Play.Tiles.First(t => t.GetTileData().state == TileData.TileState.Locked);
+        Host.Drag(Play.Screen(locked.transform.position), Play.Screen(locked.transform.position));
+        Assert.DoesNotContain("Exception", Play.Log);
+        Assert.Contains("Sound: sfxTilesPieceLower", Play.Log);
         Play.Drag(Play.Reachable(), Play.Place(Play.Reachable()));
         Assert.All(Play.Tiles, t => Assert.True(Play.IsLocked(t)));
         Assert.All(Play.Tiles, t => Play.Near(Play.Place(t), (Vector2)t.transform.position));
         Assert.Equal(2f / 22, DataManager.Instance.CurrentWorld.percentComplete, 4);
-        Assert.Contains("Sound: sfxTilesPieceLower", Play.Log);
+        Assert.Contains("Sound: sfxTilesPieceRaise", Play.Log);
         Assert.Contains("Particles: emit 2", Play.Log);
         Assert.Contains("Sound: sfxStarEmit pitch 1.05", Play.Log);
         Engine.Wait(1);
