@@ -17,6 +17,7 @@ public class GuiManager : MonoBehaviour
     TransformVector3Tween tweenPausePosition;
     TransformVector3Tween tweenPlayPosition;
     FloatTween tweenFaderOverlay;
+    FloatTween tweenPlayFieldOfView;
     float initialFOV;
     float targetFOV = 120;
     Vector3 initialMenuRectPosition;
@@ -55,6 +56,12 @@ public class GuiManager : MonoBehaviour
 
     void Pause(float transitionTime)
     {
+        // A resume's slide-out and zoom still running would hide the menu and zoom back in.
+        if (tweenPlayPosition != null)
+        {
+            tweenPlayPosition.stop(false);
+            tweenPlayFieldOfView.stop(false);
+        }
         canvasGroupMenu.gameObject.SetActive(true);
 
         if (tweenPausePosition == null)
@@ -101,10 +108,10 @@ public class GuiManager : MonoBehaviour
         tweenFaderOverlay = canvasGroupFaderOverlay.ZKalphaTo(0, transitionTime);
         tweenFaderOverlay.start();
 
-        Camera.main.ZKfieldOfViewTo(initialFOV, transitionTime)
+        tweenPlayFieldOfView = Camera.main.ZKfieldOfViewTo(initialFOV, transitionTime)
                    .setDelay(0.2f)
-                   .setEaseType(EaseType.CircInOut)
-                   .start();
+                   .setEaseType(EaseType.CircInOut);
+        tweenPlayFieldOfView.start();
     }
 
     void OnGameStateChanged(States.GameState newState, float transitionTime)

@@ -10,6 +10,7 @@ public class PanelWorlds : MonoBehaviour
 	[SerializeField] private ScrollRect scrollRectWorld;
 
 	private List<ButtonWorld> buttons = null;
+	private ActionTask allowScrollingTask;
 
 	public void Start()
 	{
@@ -69,9 +70,9 @@ public class PanelWorlds : MonoBehaviour
 	{
 		if (newState == GameState.Paused)
 		{
-			// Scrolling turns on only after the transition time; any other state turns it off at
-			// once.
-			ActionTask.afterDelay(transitionTime, this, task => 
+			// Scrolling turns on only after the transition time; any other state cancels that and
+			// turns it off at once.
+			allowScrollingTask = ActionTask.afterDelay(transitionTime, this, task => 
 			{
 				PanelWorlds panelWorlds = task.context as PanelWorlds;
 				panelWorlds.AllowScrolling();
@@ -79,6 +80,10 @@ public class PanelWorlds : MonoBehaviour
 		}
 		else
 		{
+			if (allowScrollingTask != null)
+			{
+				allowScrollingTask.stop();
+			}
 			scrollRectWorld.vertical = false;
 		}
 	}

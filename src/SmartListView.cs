@@ -12,6 +12,7 @@ using Prime31.ZestKit;
 public class SmartListView : MonoBehaviour
 {
     [SerializeField] private ScrollRect scrollRectWorld;
+    private ActionTask allowScrollingTask;
 
     public ListView listView;
 
@@ -124,15 +125,19 @@ public class SmartListView : MonoBehaviour
     {
         if (newState == States.GameState.Paused)
         {
-            // Scrolling is allowed only after the pause transition ends. Any other state locks it
-            // at once.
-            ActionTask.afterDelay(transitionTime, this, task => {
+            // Scrolling is allowed only after the pause transition ends. Any other state cancels
+            // that and locks it at once.
+            allowScrollingTask = ActionTask.afterDelay(transitionTime, this, task => {
                 SmartListView scroll = task.context as SmartListView;
                 scroll.AllowScrolling();
             });
         }
         else
         {
+            if (allowScrollingTask != null)
+            {
+                allowScrollingTask.stop();
+            }
             scrollRectWorld.vertical = false;
         }
     }

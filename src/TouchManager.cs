@@ -9,6 +9,7 @@ public class TouchManager : MonoBehaviour {
     TKRect touchRect;
     private TKAnyTouchRecognizer anyTouchRecognizer;
     private TKPanRecognizer panTouchRecognizer;
+    private ActionTask addRecognizersTask;
 
     public void Start()
     {
@@ -59,6 +60,11 @@ public class TouchManager : MonoBehaviour {
         // Removing both recognizers stops all board touch signals while paused.
         if(newState == States.GameState.Paused)
         {
+            // A resume's pending re-add is cancelled, so it cannot bring touches back while paused.
+            if (addRecognizersTask != null)
+            {
+                addRecognizersTask.stop();
+            }
             TouchKit.removeGestureRecognizer(anyTouchRecognizer);
             TouchKit.removeGestureRecognizer(panTouchRecognizer);
         }
@@ -67,7 +73,7 @@ public class TouchManager : MonoBehaviour {
             // The recognizers come back only after transitionTime seconds, so touches during the
             // transition are not reported. States other than Paused and Playing leave them as they
             // are.
-            ActionTask.afterDelay(transitionTime, this, (task) =>
+            addRecognizersTask = ActionTask.afterDelay(transitionTime, this, (task) =>
             {
                 TouchKit.addGestureRecognizer(anyTouchRecognizer);
                 TouchKit.addGestureRecognizer(panTouchRecognizer);

@@ -80,7 +80,10 @@ public class JobTests
     {
         Play.Start();
         Play.Pause();
+        Host.Click("ButtonTogglePause");
+        Play.Pause();
         Assert.Equal(States.GameState.Paused, States.State);
+        Assert.Equal(120, Camera.main.fieldOfView);
         var scroll = Play.Find<UnityEngine.UI.ScrollRect>("PanelWorlds");
         var tile = Play.Reachable();
         Play.Drag(tile, Play.Place(tile));
