@@ -82,8 +82,9 @@ public class PanelUnlockMenu : MonoBehaviour
 		// Content is chosen before the slide starts so the right buttons move in with the panel.
 		UpdateUI(IOManager.Instance.GetIsUnlocked());
 
-		// The start point is reset to offscreen on every show, so an unfinished hide is overridden
-		// by a jump to the bottom.
+		// The start point is reset to offscreen on every show, so an unfinished hide is stopped and
+		// overridden by a jump to the bottom.
+		tweenHide.stop();
 		tweenShow
 			.prepareForReuse(targetOffscreen, targetOnscreen, Constants.TRANSITION_1)
 			.setEaseType(EaseType.QuartOut)

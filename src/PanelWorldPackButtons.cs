@@ -22,9 +22,11 @@ public class PanelWorldPackButtons : MonoBehaviour
 	{
 		gameObject.SetActive(true);
 
-		// Null checks cover Show or Hide arriving before Awake has run.
+		// Null checks cover Show or Hide arriving before Awake has run. A running hide is stopped,
+		// so its completion cannot deactivate the panel just shown.
 		if (tweenShow != null)
 		{
+			tweenHide.stop();
 			tweenShow.start();
 		}
 	}

@@ -156,6 +156,11 @@ public class JobTests
         Host.Click("ButtonClose");
         Engine.Wait(1.5f);
         Assert.Null(Play.Find<PanelUnlockMenu>("PanelUnlockMenu"));
+        Host.Click("ButtonUnlock");
+        Host.Click("ButtonClose");
+        Host.Click("ButtonUnlock");
+        Engine.Wait(1.5f);
+        Assert.Contains("[Option 1 1]", Host.Show());
     }
 
     [Fact]
@@ -170,6 +175,7 @@ public class JobTests
         Assert.Contains("PaymentDeclined", Play.Log);
         Assert.False(File.Exists(Path.Combine(Play.DataPath, "Status.gd")));
         Assert.Contains("[Option 1 1]", Host.Show());
+        Host.Click("Option 1");
         UnityEngine.Purchasing.UnityPurchasing.ApproveNextPurchase();
         Host.Click("Option 2");
         Engine.Wait(2.5f);
