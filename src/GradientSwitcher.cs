@@ -61,11 +61,14 @@ public class GradientSwitcher : MonoBehaviour
             gradientMaterial.ZKcolorTo(colorSecond, transitionTime, COLOR_SECOND).start();
         }
         
-        // Only the first call affects the image. It gets its own material built from the same
-        // shader, with both colours set at once and no tween.
-        if (gradientCanvasMaterial != null && gradientCanvasMaterialUnique == null)
+        // The image gets its own material, built once from the same shader; each call sets both
+        // colours on it at once, with no tween.
+        if (gradientCanvasMaterial != null)
         {
-            gradientCanvasMaterialUnique = new Material(gradientCanvasMaterial.shader);
+            if (gradientCanvasMaterialUnique == null)
+            {
+                gradientCanvasMaterialUnique = new Material(gradientCanvasMaterial.shader);
+            }
             gradientCanvasMaterialUnique.SetColor(COLOR_FIRST, colorFirst);
             gradientCanvasMaterialUnique.SetColor(COLOR_SECOND, colorSecond);
 

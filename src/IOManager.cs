@@ -171,9 +171,10 @@ public class IOManager : MonoBehaviour
                 yield return Ninja.JumpBack;
             }
 
-            FileStream file = File.Open(saveFile, FileMode.Open);
-            storedDataStr = ReadStoredString(file);
-            file.Close();
+            using (FileStream file = File.Open(saveFile, FileMode.Open))
+            {
+                storedDataStr = ReadStoredString(file);
+            }
         }
         else {
             var request = Resources.LoadAsync(worldPacksDictionary[packIndex]);
