@@ -371,12 +371,12 @@ public class GameBoard : MonoBehaviour
 
 		// Note the tiles that we want to pan.
 		var shouldUpdateTilePieceMatches = false;
+		// A drag starts only when panWrapper is empty, so a second touch can neither replace
+		// nor add a group mid-drag.
 		if (tileColliderHit.collider != null && panWrapper.transform.childCount == 0)
 		{
 			preparePanning(tileColliderHit.collider.gameObject);
-			// A drag starts only when panWrapper is empty, so a second touch can neither replace
-			// nor add a group mid-drag.
-			if (gameTilesMatch != null && gameTilesMatch.Count > 0 && panWrapper.transform.childCount == 0)
+			if (gameTilesMatch != null && gameTilesMatch.Count > 0)
 			{
 				foreach (Tile tile in gameTilesMatch)
 				{
