@@ -91,7 +91,7 @@ public class GameBoardRules
         Play.Drag(tile, new Vector3(9, 5));
         Assert.Equal(TileData.TileState.Unlocked, tile.GetTileData().state);
         Play.Near(new Vector3(9, 5, GameBoard.Z_POSITION_UNLOCKED), tile.transform.position);
-        Assert.Contains("Sound: sfxTilesPieceRaise", Play.Log);
+        Assert.Contains("Sound: sfxTilesPieceLower", Play.Log);
         Assert.False(DataManager.Instance.CurrentLevel.isComplete);
     }
 
