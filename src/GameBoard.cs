@@ -248,31 +248,31 @@ public class GameBoard : MonoBehaviour
 	void mergeTileGroups(Collider colliderMatch)
 	{
 		List<Tile> gameTileGroupFrom = null;
-		List<Tile> gameTileGroupTo = null; ;
+		List<Tile> gameTileGroupTo = null;
 		List<Tile> gameTileGroupSave;
 
 		// Grab the tile group of the interlocking tile.
 		var tile1 = gameTilesMatch[0];
 		var tile2 = colliderMatch.gameObject.GetComponent<Tile>();
 
-		int indexTo = 0;
+		int indexFrom = 0;
 		foreach (List<Tile> tileGroup in gameTileGroups)
 		{
 			foreach (Tile tile in tileGroup)
 			{
 				if (tile == tile1)
 				{
-					gameTileGroupTo = tileGroup;
+					gameTileGroupFrom = tileGroup;
 					break;
 				}
 			}
-			if (gameTileGroupTo != null)
+			if (gameTileGroupFrom != null)
 				break;
-			indexTo++;
+			indexFrom++;
 		}
-		gameTileGroupSave = gameTileGroups[indexTo];
+		gameTileGroupSave = gameTileGroups[indexFrom];
 		// Removed before the second search so the dragged group cannot match itself.
-		gameTileGroups.RemoveAt(indexTo);
+		gameTileGroups.RemoveAt(indexFrom);
 
 		// Grab the tile group of clicked tile.
 		foreach (List<Tile> tileGroup in gameTileGroups)
@@ -281,17 +281,17 @@ public class GameBoard : MonoBehaviour
 			{
 				if (tile == tile2)
 				{
-					gameTileGroupFrom = tileGroup;
+					gameTileGroupTo = tileGroup;
 					break;
 				}
 			}
-			if (gameTileGroupFrom != null)
+			if (gameTileGroupTo != null)
 				break;
 		}
 
 		// Merge the tile groups.
 		if (gameTileGroupFrom != null && gameTileGroupTo != null)
-			gameTileGroupFrom.AddRange(gameTileGroupTo);
+			gameTileGroupTo.AddRange(gameTileGroupFrom);
 		else
 			gameTileGroups.Add(gameTileGroupSave);
 	}
