@@ -209,10 +209,10 @@ public class DataManager : MonoBehaviour
 		int wordLevelLabelNum = 1 + (CurrentPackIndex * 100);
 
 		// Pick initial gradients to ensure contrast
-		int packOneConverterStartIndex = 6;
+		int colorFirstIndex = 6;
 		// Indices are incremented before use, so the first world gets COLORS[7] and COLORS[13],
 		// the next COLORS[8] and COLORS[14], each wrapping to 0 at the list's end.
-		int packTwoConverterStartIndex = 12;
+		int colorSecondIndex = 12;
 
 		int colorsCount = Constants.COLORS.Count;
 
@@ -224,14 +224,14 @@ public class DataManager : MonoBehaviour
 			wordLevelLabelNum += 10;
 
 			// Assign Gradient Colors
-			packOneConverterStartIndex++;
-			packTwoConverterStartIndex++;
+			colorFirstIndex++;
+			colorSecondIndex++;
 
-			if (packOneConverterStartIndex == colorsCount) { packOneConverterStartIndex = 0; }
-			if (packTwoConverterStartIndex == colorsCount) { packTwoConverterStartIndex = 0; }
+			if (colorFirstIndex == colorsCount) { colorFirstIndex = 0; }
+			if (colorSecondIndex == colorsCount) { colorSecondIndex = 0; }
 
-			world.setColorFirstConverted(Constants.COLORS[packOneConverterStartIndex]);
-			world.setColorSecondConverted(Constants.COLORS[packTwoConverterStartIndex]);
+			world.setColorFirstConverted(Constants.COLORS[colorFirstIndex]);
+			world.setColorSecondConverted(Constants.COLORS[colorSecondIndex]);
 
 		}
 
