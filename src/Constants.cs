@@ -66,9 +66,7 @@ public static class Constants
     public static UnityEngine.Color HexToColor(int hexVal)
     {
 
-        UnityEngine.Color c = HexToColor32(hexVal);
-
-        return c;
+        return HexToColor32(hexVal);
     }
     /// <summary>
     /// Expects 0xRRGGBB, and bits above the lowest 24 are dropped. Example: 0x123456 gives r 0x12,

@@ -43,7 +43,7 @@ public class Particles : MonoBehaviour
 		width = height * Screen.width / Screen.height;
 
 		// Half the star's width as a fraction of the screen: 100 px on 1080 is about 0.046.
-		starBoxPercentOffset = ((float)starRectTransform.rect.width / 2) / Screen.width;
+		starBoxPercentOffset = (starRectTransform.rect.width / 2) / Screen.width;
 	}
 
 	public void Update()
