@@ -93,7 +93,7 @@ public class GameBoard : MonoBehaviour
 	{
 		// On a level change this is read before removal clears gameTiles, so replacing tiles uses
 		// the full TRANSITION_1.
-		var transitionTime = (gameTiles.Count > 0) ? Constants.TRANSITION_1 : 0.1f; // Let level init go quick.
+		var transitionTime = (gameTiles.Count > 0) ? Constants.TRANSITION_1 : Constants.TRANSITION_DOT_1; // Let level init go quick.
 
 		if (!isInitialUpdate)
 		{
