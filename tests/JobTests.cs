@@ -1,4 +1,4 @@
-// One test a job of the game (shared/jobs.md), each driving a fresh game as a player does.
+// One test a job of the game, each driving a fresh game as a player does.
 using System.IO;
 using System.Linq;
 using UnityEngine;
